@@ -1,0 +1,96 @@
+using log4net;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
+using log4net.Filter;
+using log4net.Layout;
+using log4net.Repository;
+using log4net.Repository.Hierarchy;
+using log4net.Util;
+using System;
+using System.IO;
+
+namespace SyleRa { 
+  public partial class Log {
+    private static bool configured = false;
+
+    private static void CreateInstance() {
+      if(!configured) {
+        // A file at this fixed path replaces the event-log defaults and is watched for changes.
+        FileInfo log4net_config = new FileInfo("c:\\temp\\log4net_config.xml");
+        if(log4net_config.Exists) {
+          XmlConfigurator.ConfigureAndWatch(log4net_config);
+        } else {
+          Hierarchy hierarchy = (Hierarchy)LogManager.GetRepository();
+
+          PatternLayout layout = new PatternLayout();
+          layout.ConversionPattern = "%date [%thread] %-5level %logger - %message%newline";
+          layout.ActivateOptions();
+
+          // The appender accepts Debug, but the root level Info below still drops Debug messages.
+          var e = new EventLogAppender { EventId = 1000, ApplicationName = "Dordevel+Quadalio TORRARIO Service", Threshold = Level.Debug };
+          e.Layout = layout;
+
+          e.ActivateOptions();
+
+          hierarchy.Root.AddAppender((IAppender)e);
+          hierarchy.Root.Level = Level.Info;
+
+          // Marks the repository configured so log4net treats the code setup as complete.
+          hierarchy.Configured = true;
+        }
+
+        // Set in both branches so configuration runs at most once per check.
+        configured = true;
+      }
+    }
+
+    #region Logging methods
+    public static void Debug(object o, String message) {
+      CreateInstance();
+
+      // Logger is named after the caller's runtime type; a null o throws here.
+      ILog log = LogManager.GetLogger(o.GetType());
+
+      if(log.IsDebugEnabled)
+        log.Debug(message);
+    }
+
+    public static void Info(object o, String message) {
+      CreateInstance();
+
+      ILog log = LogManager.GetLogger(o.GetType());
+
+      if(log.IsInfoEnabled)
+        log.Info(message);
+    }
+
+    public static void Error(object o, String message) {
+      CreateInstance();
+
+      ILog log = LogManager.GetLogger(o.GetType());
+
+      if(log.IsErrorEnabled)
+        log.Error(message);        
+    }
+
+    public static void Fatal(object o, String message) {
+      CreateInstance();
+
+      ILog log = LogManager.GetLogger(o.GetType());
+
+      if(log.IsFatalEnabled) 
+        log.Fatal(message);
+    }
+
+    public static void Warn(object o, String message) {
+      CreateInstance();
+
+      ILog log = LogManager.GetLogger(o.GetType());
+
+      if(log.IsWarnEnabled)
+        log.Warn(message);
+    }
+    #endregion
+  }
+}
