@@ -29,6 +29,8 @@ namespace SyleRa
 
         public string PortName => portName;
 
+        public bool IsOpen => IsCreated && serialPort.IsOpen;
+
         /// <summary>
         /// Checks to see if a serial port with the specified name is currently open on
         /// the computer.

@@ -88,7 +88,7 @@ namespace WelvoNia.TORRARIO.ServiceControllerClient
 
             //start duplex channel factory
             factory = new DuplexChannelFactory<IServiceControllerService>(this, new NetNamedPipeBinding(),
-                new EndpointAddress("net.pipe://localhost/Pepperl+Fuchs/SyleRa/ServiceControllerService"));
+                new EndpointAddress("net.pipe://localhost/Dordevel+Quadalio/SyleRa/ServiceControllerService"));
 
             // Handlers are attached before the first call, which opens the channel, so its Opened
             // event is not missed.
