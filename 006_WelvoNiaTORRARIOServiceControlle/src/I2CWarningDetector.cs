@@ -97,6 +97,8 @@ namespace WelvoNia.TORRARIO.ServiceControllerClient
             if(level <= lastLevel)
             {
                 status = CountStatus.Init;
+                lastLevel = level;
+                return false;
             }
 
             if (status == CountStatus.Init && level >= InfoLevel)
