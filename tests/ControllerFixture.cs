@@ -37,20 +37,18 @@ namespace Tests
         public string Dir { get; } = Path.Combine(Path.GetTempPath(), "torrario-" + Guid.NewGuid().ToString("N"));
         public string TablePath => Path.Combine(Dir, "table.txt");
         public string EventsPath => Path.Combine(Dir, "events");
-        public string DevicePath => Path.Combine(Dir, "devices.txt");
         public ServiceControllerServiceClient Client { get; } = new ServiceControllerServiceClient(null);
         public IServiceControllerService Proxy { get; }
 
         public ControllerFixture()
         {
             Directory.CreateDirectory(Dir);
+            Assert.True(File.Exists(Paths.DeviceFile));
             var production = new[] { "Device_", "Display_" }.SelectMany(p => new[] { "SerialNumber", "PartNumber", "ProductionNumber", "Typecode", "ProductionDate" }
                 .Select(f => $"{p}{f}={SyleRa.Parser.StringToHexString("", 16)}"));
             var temperatures = new[] { "Device_", "Display_" }.SelectMany(p => new[] { "Off", "On" }
                 .SelectMany(s => RangeKeys.Select((k, i) => $"{p}Temp_CPU_{s}_{k}={(p == "Device_" ? 100 : 200) + (s == "On" ? 50 : 0) + i}")));
             File.WriteAllLines(TablePath, Table.Concat(production).Concat(temperatures));
-            File.WriteAllText(DevicePath, "WmiMonitorBrightnessMethods|InstanceName=DISPLAY\\TORRARIO\\1&0&UID0|CurrentBrightness=100\n");
-            Environment.SetEnvironmentVariable("WMI_DEVICE_FILE", DevicePath);
             Run("mkfifo", EventsPath).WaitForExit();
 
             var controller = Path.Combine(Paths.Root, "stubs", "TorrarioController", "bin", "Debug", "TorrarioController.exe");

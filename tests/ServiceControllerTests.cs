@@ -185,7 +185,7 @@ namespace Tests
         [Fact]
         public void BrightnessKeysStepTheDisplayBrightness()
         {
-            string Brightness() => File.ReadAllText(fixture.DevicePath).Split('|').First(p => p.StartsWith("CurrentBrightness=")).Substring(18).Trim();
+            string Brightness() => Paths.Row("WmiMonitorBrightnessMethods").Split('|').First(p => p.StartsWith("CurrentBrightness=")).Substring(18);
 
             fixture.Event("Set BTN_BrightnessDown=1");
             Assert.True(WaitFor(() => Brightness() == "90"));

@@ -91,4 +91,49 @@ namespace EGalaxTouchLib
                                             System.IntPtr wParam,
                                             System.IntPtr lParam
         );
+
+    /// <summary>
+    /// The eGalax touch controller's HID API (the vendor's native library). Functions that report
+    /// success return a Win32 BOOL.
+    /// </summary>
+    internal static class NativeMethods
+    {
+        private const string HidApi = "EGalaxHidApi";
+
+        /// <summary>
+        /// Calls the callback once for each eGalax HID device, with pContext handed through.
+        /// </summary>
+        [DllImport(HidApi)]
+        internal static extern int EnumerateHidDevices(IntPtr pContext, ENUM_HID_PROC callback);
+
+        /// <summary>
+        /// Returns the handle of the device, or IntPtr.Zero when it cannot be opened.
+        /// </summary>
+        [DllImport(HidApi)]
+        internal static extern IntPtr OpenHIDDevice(tagHIDDeviceInfo info);
+
+        [DllImport(HidApi)]
+        internal static extern void CloseHIDDevice(IntPtr deviceHandle);
+
+        /// <summary>
+        /// Writes the model name as a zero-terminated ANSI string into the buffer.
+        /// </summary>
+        [DllImport(HidApi)]
+        internal static extern bool GetDevModelName(IntPtr deviceHandle, IntPtr buffer);
+
+        [DllImport(HidApi)]
+        internal static extern bool GetDevVersionName(IntPtr deviceHandle, IntPtr buffer);
+
+        [DllImport(HidApi)]
+        internal static extern bool GetReportID(IntPtr deviceHandle, out byte reportId);
+
+        [DllImport(HidApi)]
+        internal static extern bool SetReportID(IntPtr deviceHandle, byte reportId);
+
+        /// <summary>
+        /// With set 0 the current glove mode is read into mode, with set 1 mode is written.
+        /// </summary>
+        [DllImport(HidApi)]
+        internal static extern bool FingerGloveMode(IntPtr deviceHandle, int set, ref byte mode);
+    }
 }

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using WelvoNia.EgalaxTouch;
+using DataTypes = EGalaxTouchLib.DataTypes;
 
 #pragma warning disable S112 // General exceptions should never be thrown
 namespace EGalaxTouchService
@@ -76,8 +77,8 @@ namespace EGalaxTouchService
         {
             // These start values are returned only if the device read succeeds and overwrites
             // them; on failure the method returns null instead.
-            var mouseMode    = DataTypes.MouseMode.Undefined;
-            var gloveMode    = DataTypes.GloveMode.Undefined;
+            var mouseMode    = DataTypes.MouseMode.Unknown;
+            var gloveMode    = DataTypes.GloveMode.Unknown;
             var touchDisable = false;
 
             try
@@ -156,14 +157,14 @@ namespace EGalaxTouchService
         /// <returns>List of operating modes.</returns>
         public List<ByteModeEnum> GetAvailableMouseModes()
         {
-            // Lists every mode the enum defines except Undefined, with its byte value and name, so
+            // Lists every mode the enum defines except Unknown, with its byte value and name, so
             // that clients can fill a selection list.
             var result = new List<ByteModeEnum>();
             foreach(DataTypes.MouseMode mode in Enum.GetValues( typeof( DataTypes.MouseMode ) ).Cast<DataTypes.MouseMode>())
             {
-                // Undefined is only the placeholder for a read that has not happened, so it is
+                // Unknown is only the placeholder for a read that has not happened, so it is
                 // never offered to clients.
-                if(mode == DataTypes.MouseMode.Undefined)
+                if(mode == DataTypes.MouseMode.Unknown)
                 {
                     continue;
                 }
@@ -185,10 +186,10 @@ namespace EGalaxTouchService
         public List<ByteModeEnum> GetAvailableGloveModes()
         {
             var result = new List<ByteModeEnum>();
-            // Built the same way as the mouse mode list, with Undefined left out.
+            // Built the same way as the mouse mode list, with Unknown left out.
             foreach(DataTypes.GloveMode mode in Enum.GetValues( typeof( DataTypes.GloveMode ) ).Cast<DataTypes.GloveMode>())
             {
-                if(mode == DataTypes.GloveMode.Undefined)
+                if(mode == DataTypes.GloveMode.Unknown)
                 {
                     continue;
                 }

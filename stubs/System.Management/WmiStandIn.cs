@@ -158,7 +158,8 @@ namespace System.Management
         private readonly List<ManagementObject> items;
         internal ManagementObjectCollection(IEnumerable<ManagementObject> items) { this.items = items.ToList(); }
         public int Count => items.Count;
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
+        public IEnumerator<ManagementBaseObject> GetEnumerator() => items.Cast<ManagementBaseObject>().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public void Dispose() { }
     }
 
