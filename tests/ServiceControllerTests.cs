@@ -185,7 +185,7 @@ namespace Tests
         [Fact]
         public void BrightnessKeysStepTheDisplayBrightness()
         {
-            string Brightness() => Paths.Row("WmiMonitorBrightnessMethods").Split('|').First(p => p.StartsWith("CurrentBrightness=")).Substring(18);
+            string Brightness() => Paths.Row("WmiMonitorBrightnessMethods")?.Split('|').First(p => p.StartsWith("CurrentBrightness=")).Substring(18);
 
             fixture.Event("Set BTN_BrightnessDown=1");
             Assert.True(WaitFor(() => Brightness() == "90"));

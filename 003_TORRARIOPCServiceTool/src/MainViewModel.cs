@@ -161,9 +161,9 @@ namespace TORRARIO_PCServiceTool
 
             PFlog4net.Log.Debug(this, $"OnButtonPressReceived {e.Button} {e.Status}");
 
-            // Status true is taken as the press; only the setup key does anything, dispatched to
+            // Status true is taken as the press; only the home key does anything, dispatched to
             // the UI thread.
-            if (e.Button == SCButton.BtnSetup && e.Status)
+            if (e.Button == SCButton.Home && e.Status)
             {
                 DispatcherService.BeginInvoke(() =>
                 {

@@ -48,7 +48,9 @@ namespace System.Management
                 int index = rows.FindIndex(r => r["__CLASS"] == changed["__CLASS"] && Get(r, keyProperty) == Get(changed, keyProperty));
                 if (index < 0) throw new ManagementException("Not found");
                 rows[index] = changed;
-                File.WriteAllLines(Path, rows.Select(r => string.Join("|", new[] { r["__CLASS"] }.Concat(r.Where(p => p.Key != "__CLASS").Select(p => p.Key + "=" + p.Value)))));
+                // Written beside and moved in place, so that a reader never sees a half-written file.
+                File.WriteAllLines(Path + ".new", rows.Select(r => string.Join("|", new[] { r["__CLASS"] }.Concat(r.Where(p => p.Key != "__CLASS").Select(p => p.Key + "=" + p.Value)))));
+                File.Replace(Path + ".new", Path, null);
             }
         }
 

@@ -1,4 +1,4 @@
-using TORRARIO_PCServiceTool.Resources;
+using TORRARIO_PCServiceTool.Views.Resources;
 using System;
 using System.Globalization;
 using System.Windows.Data;

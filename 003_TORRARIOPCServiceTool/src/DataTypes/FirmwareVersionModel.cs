@@ -1,6 +1,5 @@
 using System;
 using PFlog4net;
-using TORRARIO_PCServiceTool.Helpers;
 using WelvoNia.TORRARIO.ServiceControllerClient;
 
 namespace TORRARIO_PCServiceTool.DataTypes

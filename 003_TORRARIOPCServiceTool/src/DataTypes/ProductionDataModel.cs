@@ -1,5 +1,4 @@
 using PFlog4net;
-using TORRARIO_PCServiceTool.Helpers;
 using WelvoNia.TORRARIO.ServiceControllerClient;
 
 namespace TORRARIO_PCServiceTool.DataTypes

@@ -99,7 +99,7 @@ namespace TORRARIO_PCServiceTool.DataTypes
                 return null;
             }
 
-            EEPROM storage = (splittedVariable[0] == "Display") ? EEPROM.I2CDisplay : EEPROM.I2CDevice;
+            EEPROM storage = (splittedVariable[0] == "Display") ? EEPROM.DPU : EEPROM.CPU;
             // Only "On" in the fourth part counts as CPU on.
             bool cpuOn = (splittedVariable[3] == "On") ? true : false;
             Range range = ranges[splittedVariable[4]];

@@ -161,14 +161,14 @@ namespace TORRARIO_PCServiceTool.Views
         var features = lastFeatures;
         // Several device bits are negative ("No...") flags, so the enable toggles are inverted
         // before being stored.
-        SetFeature(!StartPowerup, ref features, Features.NoPowerButtons);
+        SetFeature(!StartPowerup, ref features, Features.NoPwrOn_Startup);
         SetFeature(!EnableHomeButton, ref features, Features.NoHomeButton);
         // One toggle drives both brightness bits; SetUIFeatures reads only the up bit back.
-        SetFeature(!EnableBrightnessButtons, ref features, Features.NoBrightnessUpButton);
-        SetFeature(!EnableBrightnessButtons, ref features, Features.NoBrightnessDownButton);
-        SetFeature(!EnablePowerButton, ref features, Features.NoStandByButton);
-        SetFeature(EnableKeypadLock, ref features, Features.KeypadLock);
-        SetFeature(EnableKeypadLockOnStartup, ref features, Features.KeypadLockOnStartup);
+        SetFeature(!EnableBrightnessButtons, ref features, Features.NoBrightnessUp);
+        SetFeature(!EnableBrightnessButtons, ref features, Features.NoBrightnessDown);
+        SetFeature(!EnablePowerButton, ref features, Features.PwrBtn_Disable);
+        SetFeature(EnableKeypadLock, ref features, Features.EnableKeypadLocking);
+        SetFeature(EnableKeypadLockOnStartup, ref features, Features.LockKeypadOnStartup);
 
         if (features == lastFeatures)
         {
@@ -222,12 +222,12 @@ namespace TORRARIO_PCServiceTool.Views
 
     private void SetUIFeatures()
     {
-      StartPowerup = !IsFeatureSet(lastFeatures, Features.NoPowerButtons);
+      StartPowerup = !IsFeatureSet(lastFeatures, Features.NoPwrOn_Startup);
       EnableHomeButton = !IsFeatureSet(lastFeatures, Features.NoHomeButton);
-      EnableBrightnessButtons = !IsFeatureSet(lastFeatures, Features.NoBrightnessUpButton);
-      EnablePowerButton = !IsFeatureSet(lastFeatures, Features.NoStandByButton);
-      EnableKeypadLock = IsFeatureSet(lastFeatures, Features.KeypadLock);
-      EnableKeypadLockOnStartup = IsFeatureSet(lastFeatures, Features.KeypadLockOnStartup);
+      EnableBrightnessButtons = !IsFeatureSet(lastFeatures, Features.NoBrightnessUp);
+      EnablePowerButton = !IsFeatureSet(lastFeatures, Features.PwrBtn_Disable);
+      EnableKeypadLock = IsFeatureSet(lastFeatures, Features.EnableKeypadLocking);
+      EnableKeypadLockOnStartup = IsFeatureSet(lastFeatures, Features.LockKeypadOnStartup);
     }
 
     private void SetUILockTime()

@@ -67,7 +67,7 @@ namespace TORRARIO_PCServiceTool.Views
         {
           try
           {
-            var ret = this.TorrarioClient.ServiceProxy.ReadProductionData(EEPROM.TCU, out var tcuProductionData);
+            var ret = this.TorrarioClient.ServiceProxy.ReadProductionData(EEPROM.CPU, out var tcuProductionData);
             Log.Info(this, $"Read TCU Data returned {ret}");
             // Each block is published on its own, so a partial success still updates what was
             // read.
