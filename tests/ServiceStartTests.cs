@@ -16,8 +16,8 @@ namespace Tests
 
         [Theory]
         [InlineData("004_SyleRa", "SyleRa.exe", "Dordevel+Quadalio TORRARIO Service running.", "Dordevel+Quadalio TORRARIO Service stopping.")]
-        [InlineData("002_EGalaxTouchService", "EGalaxTouchService.exe", "WriteGloveMode(1) returned True", "EGalaxTouchService stopping")]
-        public void ServiceStartsLogsAndStops(string folder, string program, string running, string stopping)
+        [InlineData("002_EGalaxTouchService", "EGalaxTouchService.exe", "Initializing Service", "WriteGloveMode(1) returned True", "EGalaxTouchService running", "EGalaxTouchService stopping")]
+        public void ServiceStartsLogsAndStops(string folder, string program, params string[] entries)
         {
             Assert.True(File.Exists(Paths.DeviceFile));
             using (var settings = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Dordevel+Quadalio\EGalaxService"))
@@ -34,18 +34,19 @@ namespace Tests
             var watch = Stopwatch.StartNew();
             try
             {
-                while (!EventLog(dir).Contains(running) && watch.Elapsed < TimeSpan.FromSeconds(20))
+                while (!EventLog(dir).Contains(entries[entries.Length - 2]) && watch.Elapsed < TimeSpan.FromSeconds(20))
                     Thread.Sleep(100);
-                Assert.Contains(running, EventLog(dir));
+                foreach (var running in entries.Take(entries.Length - 1))
+                    Assert.Contains(running, EventLog(dir));
             }
             finally
             {
                 Process.Start("kill", File.ReadAllText(dir + ".lock").Trim()).WaitForExit();
             }
 
-            while (!EventLog(dir).Contains(stopping) && watch.Elapsed < TimeSpan.FromSeconds(30))
+            while (!EventLog(dir).Contains(entries.Last()) && watch.Elapsed < TimeSpan.FromSeconds(30))
                 Thread.Sleep(100);
-            Assert.Contains(stopping, EventLog(dir));
+            Assert.Contains(entries.Last(), EventLog(dir));
         }
     }
 }
