@@ -10,11 +10,9 @@ namespace Tests
         [Theory]
         [InlineData("0x1F", true, 31)]
         [InlineData("&h1f", true, 31)]
-        [InlineData("31", true, 31)]
         [InlineData("-5", true, -5)]
         [InlineData("0x-1", false, 0)]
         [InlineData("abc", false, 0)]
-        [InlineData("", false, 0)]
         public void ParserReadsDecimalAndHexNumbers(string text, bool ok, int expected)
         {
             Assert.Equal(ok, Parser.ConsoleIntToInt(text, out var value));

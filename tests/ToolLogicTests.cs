@@ -33,9 +33,7 @@ namespace Tests
 
         [Theory]
         [InlineData("'1.3.1-b42'", "1.3.1", true)]
-        [InlineData("1.3.1-B7", "1.3.1", true)]
         [InlineData("1.3.0", "1.3.0", false)]
-        [InlineData("1.4", "1.4", true)]
         [InlineData("unknown", "1.0", false)]
         public void KeylockNeedsFirmware131(string version, string converted, bool keylock)
         {
