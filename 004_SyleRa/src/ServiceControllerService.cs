@@ -33,6 +33,9 @@ namespace SyleRa
         private static readonly string[] TemperatureRangeKeys =
             { "negative_20", "negative_10", "0", "10", "20", "30", "40", "50", "60", "70", "80", "90", "100", "over_100" };
 
+        /// <summary>
+        /// Names the logger of the static code: Log names loggers after the caller's type.
+        /// </summary>
         private static readonly ServiceControllerService Shared = new ServiceControllerService();
         private static readonly object portLock = new object();
         private static readonly object requestLock = new object();
