@@ -221,11 +221,13 @@ namespace Tests
         public void RequestTheControllerLeavesUnansweredFails()
         {
             var table = File.ReadAllLines(fixture.TablePath);
-            File.WriteAllLines(fixture.TablePath, table.Where(l => !l.StartsWith("KEY_Locked=")));
+            File.WriteAllLines(fixture.TablePath, table.Where(l => !l.StartsWith("KEY_Locked=") && !l.StartsWith("TCU_Temp_Current=")));
             try
             {
                 Assert.False(Proxy.ReadKeypadLocked(out _));
                 Assert.False(Proxy.WriteKeypadLocked(true));
+                Assert.False(Proxy.ReadDiagnosticData(out var data));
+                Assert.Null(data);
             }
             finally
             {

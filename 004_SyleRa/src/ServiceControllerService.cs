@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
@@ -27,8 +26,8 @@ namespace SyleRa
         private static readonly TimeSpan ResponseTimeout = TimeSpan.FromSeconds(1);
 
         /// <summary>
-        /// Range keys of the temperature histogram with their upper limits; each lower limit is the
-        /// previous upper one.
+        /// Range keys of the temperature histogram, coldest first; ReadTemperatureData works out each
+        /// range's limits from its place in this list.
         /// </summary>
         private static readonly string[] TemperatureRangeKeys =
             { "negative_20", "negative_10", "0", "10", "20", "30", "40", "50", "60", "70", "80", "90", "100", "over_100" };
@@ -458,24 +457,27 @@ namespace SyleRa
         }
 
         /// <summary>
-        /// Each field of DiagnosticData is read from the controller variable of the same name.
+        /// Each field of DiagnosticData is read from the controller variable of the same name; the data
+        /// is null when one of them cannot be read.
         /// </summary>
         public bool ReadDiagnosticData(out DiagnosticData data)
         {
-            data = new DiagnosticData();
-            foreach (var field in typeof(DiagnosticData).GetFields().Where(f => f.IsDefined(typeof(DataMemberAttribute))))
+            var read = new DiagnosticData();
+            data = null;
+            foreach (var field in typeof(DiagnosticData).GetFields())
             {
                 if (!Get(field.Name, out var text))
                     return false;
 
                 if (field.FieldType == typeof(int) && Parser.ConsoleIntToInt(text, out var number))
-                    field.SetValue(data, number);
+                    field.SetValue(read, number);
                 else if (field.FieldType == typeof(double) && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var real))
-                    field.SetValue(data, real);
+                    field.SetValue(read, real);
                 else
                     return false;
             }
 
+            data = read;
             return true;
         }
 
