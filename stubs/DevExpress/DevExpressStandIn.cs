@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
+using System.Windows.Media;
 
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/core", "DevExpress.Xpf.Core")]
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/mvvm", "DevExpress.Mvvm.UI")]
@@ -147,6 +148,27 @@ namespace DevExpress.Xpf.Core
 
     public class DXMessageBoxService : DevExpress.Mvvm.UI.Interactivity.Behavior { }
 
+    public class NotifyIconService : DevExpress.Mvvm.UI.Interactivity.Behavior
+    {
+        public static readonly DependencyProperty IconProperty =
+            DependencyProperty.Register(nameof(Icon), typeof(ImageSource), typeof(NotifyIconService));
+
+        public static readonly DependencyProperty LeftClickCommandProperty =
+            DependencyProperty.Register(nameof(LeftClickCommand), typeof(ICommand), typeof(NotifyIconService));
+
+        public ImageSource Icon
+        {
+            get => (ImageSource)GetValue(IconProperty);
+            set => SetValue(IconProperty, value);
+        }
+
+        public ICommand LeftClickCommand
+        {
+            get => (ICommand)GetValue(LeftClickCommandProperty);
+            set => SetValue(LeftClickCommandProperty, value);
+        }
+    }
+
     public static class DXSplashScreen
     {
         public static void Show<T>() => throw StandIn.NotHere();
@@ -164,15 +186,56 @@ namespace DevExpress.Xpf.WindowsUI
 {
     using DevExpress.Xpf.WindowsUI.Navigation;
 
-    public class NavigationFrame : ContentControl
-    {
-        public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register(nameof(Source), typeof(object), typeof(NavigationFrame));
+    public class NavigationFrame : ContentControl { }
 
-        public object Source
+    public class HamburgerMenu : ContentControl
+    {
+        public static readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(HamburgerMenu));
+
+        public static readonly DependencyProperty ItemTemplateProperty =
+            DependencyProperty.Register(nameof(ItemTemplate), typeof(DataTemplate), typeof(HamburgerMenu));
+
+        public static readonly DependencyProperty SelectedItemProperty =
+            DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(HamburgerMenu));
+
+        public static readonly DependencyProperty NavigationTargetProperty =
+            DependencyProperty.Register(nameof(NavigationTarget), typeof(object), typeof(HamburgerMenu));
+
+        public object ItemsSource
         {
-            get => GetValue(SourceProperty);
-            set => SetValue(SourceProperty, value);
+            get => GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public DataTemplate ItemTemplate
+        {
+            get => (DataTemplate)GetValue(ItemTemplateProperty);
+            set => SetValue(ItemTemplateProperty, value);
+        }
+
+        public object SelectedItem
+        {
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
+        }
+
+        public object NavigationTarget
+        {
+            get => GetValue(NavigationTargetProperty);
+            set => SetValue(NavigationTargetProperty, value);
+        }
+    }
+
+    public class HamburgerMenuNavigationButton : ContentControl
+    {
+        public static readonly DependencyProperty NavigationTargetTypeNameProperty =
+            DependencyProperty.Register(nameof(NavigationTargetTypeName), typeof(string), typeof(HamburgerMenuNavigationButton));
+
+        public string NavigationTargetTypeName
+        {
+            get => (string)GetValue(NavigationTargetTypeNameProperty);
+            set => SetValue(NavigationTargetTypeNameProperty, value);
         }
     }
 
