@@ -26,7 +26,7 @@ namespace Tests
         /// </summary>
         public static readonly string DeviceFile = CreateDeviceFile();
 
-        public const string TouchRow = @"Win32_PnPEntity|DeviceID=HID\VID_0EEF&PID_C000&COL01\7&2F3C1A&0&0000|Description=HID-compliant touch screen|Model=eGalaxTouch EXC3189|Version=3189_v1.4.1|ConfigManagerErrorCode=0|Status=OK";
+        public const string TouchRow = @"Win32_PnPEntity|DeviceID=HID\VID_0EEF&PID_C000&COL01\7&2F3C1A&0&0000|Description=HID-compliant touch screen|Model=eGalaxTouch EXC3189|Version=3189_v1.4.1|ConfigManagerErrorCode=0";
 
         private static string CreateDeviceFile()
         {
@@ -34,7 +34,7 @@ namespace Tests
             File.WriteAllLines(path, new[]
             {
                 @"WmiMonitorBrightnessMethods|InstanceName=DISPLAY\TORRARIO\1&0&UID0|CurrentBrightness=100",
-                @"Win32_PnPEntity|DeviceID=USB\VID_0483&PID_5740\TORRARIO0001|Description=USB Serial Device|ConfigManagerErrorCode=0|Status=OK",
+                @"Win32_PnPEntity|DeviceID=USB\VID_0483&PID_5740\TORRARIO0001|Description=USB Serial Device|ConfigManagerErrorCode=0",
                 TouchRow,
             });
             Environment.SetEnvironmentVariable("WMI_DEVICE_FILE", path);

@@ -21,19 +21,19 @@ namespace EGalaxTouchService
 
         protected override void OnStart(string[] args)
         {
-            Log.Info(this, $"{ServiceName} starting");
+            Log.Info( this, $"{ServiceName} starting" );
 
             host = new ServiceHost(typeof(TouchService), new Uri(Constants.BASE_URI));
             host.AddServiceEndpoint(typeof(IEGalaxTouchService), new NetNamedPipeBinding(), Constants.ENDPOINT_IEGALAXTOUCHSERVICE);
             host.Open();
 
             EGalaxTouchLib.TouchService.Instance.InitializeMonitor();
-            Log.Info(this, $"{ServiceName} running");
+            Log.Info( this, $"{ServiceName} running" );
         }
 
         protected override void OnStop()
         {
-            Log.Info(this, $"{ServiceName} stopping");
+            Log.Info( this, $"{ServiceName} stopping" );
             host?.Close();
             EGalaxTouchLib.TouchService.Instance.DeactivateMonitor();
         }

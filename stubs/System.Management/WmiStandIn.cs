@@ -64,8 +64,7 @@ namespace System.Management
 
     public class ManagementScope
     {
-        public ManagementScope(string path) { Path = path; }
-        public string Path { get; }
+        public ManagementScope(string path) { }
     }
 
     public class ManagementQuery
@@ -80,7 +79,7 @@ namespace System.Management
 
     public class SelectQuery : ObjectQuery
     {
-        public SelectQuery(string className) : base(className.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase) ? className : "SELECT * FROM " + className) { }
+        public SelectQuery(string className) : base("SELECT * FROM " + className) { }
     }
 
     public class EventQuery : ManagementQuery { }
@@ -88,13 +87,12 @@ namespace System.Management
     public class WqlEventQuery : EventQuery
     {
         public WqlEventQuery(string query) { QueryString = query; }
-        public TimeSpan WithinInterval { get; set; } = TimeSpan.FromSeconds(1);
+        public TimeSpan WithinInterval { get; set; }
     }
 
     public class PropertyData
     {
-        internal PropertyData(string name, object value) { Name = name; Value = value; }
-        public string Name { get; }
+        internal PropertyData(object value) { Value = value; }
         public object Value { get; }
     }
 
@@ -102,7 +100,7 @@ namespace System.Management
     {
         private readonly ManagementBaseObject owner;
         internal PropertyDataCollection(ManagementBaseObject owner) { this.owner = owner; }
-        public PropertyData this[string name] => new PropertyData(name, owner.GetPropertyValue(name));
+        public PropertyData this[string name] => new PropertyData(owner.GetPropertyValue(name));
     }
 
     public class ManagementBaseObject : IDisposable
@@ -114,8 +112,6 @@ namespace System.Management
         internal ManagementBaseObject(Dictionary<string, object> values) { Row = new Dictionary<string, string>(); typed = values; }
 
         public PropertyDataCollection Properties => new PropertyDataCollection(this);
-
-        public object this[string propertyName] => GetPropertyValue(propertyName);
 
         public object GetPropertyValue(string propertyName)
         {
@@ -144,7 +140,6 @@ namespace System.Management
                 case "Disable":
                 case "Enable":
                     Row["ConfigManagerErrorCode"] = methodName == "Disable" ? "22" : "0";
-                    Row["Status"] = methodName == "Disable" ? "Error" : "OK";
                     key = "DeviceID";
                     break;
                 default:
@@ -159,7 +154,6 @@ namespace System.Management
     {
         private readonly List<ManagementObject> items;
         internal ManagementObjectCollection(IEnumerable<ManagementObject> items) { this.items = items.ToList(); }
-        public int Count => items.Count;
         public IEnumerator<ManagementBaseObject> GetEnumerator() => items.Cast<ManagementBaseObject>().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public void Dispose() { }
@@ -206,7 +200,7 @@ namespace System.Management
         public void Start()
         {
             known = Devices();
-            var interval = (Query as WqlEventQuery)?.WithinInterval ?? TimeSpan.FromSeconds(1);
+            var interval = ((WqlEventQuery)Query).WithinInterval;
             timer = new Timer(_ => Poll(), null, interval, interval);
         }
 
