@@ -35,6 +35,8 @@ namespace Tests
             Assert.Equal("AB", Parser.HexStringToString("41420000"));
             Assert.Equal("ab", Parser.HexStringToString("6162"));
             Assert.Equal(new string('Q', 16), Parser.HexStringToString(Parser.StringToHexString(new string('Q', 20), 16)));
+            Assert.Equal("4142", Parser.StringToHexString("ABC", 2));
+            Assert.Equal(new string('Q', 20), Parser.HexStringToString(Parser.StringToHexString(new string('Q', 20), 24)));
         }
 
         [Fact]

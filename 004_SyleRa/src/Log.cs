@@ -13,11 +13,14 @@ using System.IO;
 namespace SyleRa { 
   public partial class Log {
     private static bool configured = false;
+    private static readonly object syncObject = new object();
 
     private static void CreateInstance() {
+      lock(syncObject)
       if(!configured) {
-        // A file at this fixed path replaces the event-log defaults and is watched for changes.
-        FileInfo log4net_config = new FileInfo("c:\\temp\\log4net_config.xml");
+        // A file of this name beside the service, where only administrators write, replaces the
+        // event-log defaults and is watched for changes.
+        FileInfo log4net_config = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net_config.xml"));
         if(log4net_config.Exists) {
           XmlConfigurator.ConfigureAndWatch(log4net_config);
         } else {

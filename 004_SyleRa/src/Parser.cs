@@ -238,8 +238,8 @@ namespace SyleRa
         public static string StringToHexString(string str, int len)
         {
             byte[] data = new byte[len];
-            if (str.Length > 16)
-                str = str.Substring(0, 16);
+            if (str.Length > len)
+                str = str.Substring(0, len);
 
             Encoding.ASCII.GetBytes(str).CopyTo(data, 0);
 
