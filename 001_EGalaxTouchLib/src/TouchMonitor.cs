@@ -21,6 +21,12 @@ namespace EGalaxTouchLib
         /// </summary>
         private bool restoreSettings;
 
+        /// <summary>
+        /// The last queued search; each event's search runs after it, in the order the events came.
+        /// </summary>
+        private Task pending = Task.CompletedTask;
+        private readonly object syncObject = new object();
+
         internal TouchMonitor(TouchService touchService)
         {
             this.touchService = touchService;
@@ -48,7 +54,8 @@ namespace EGalaxTouchLib
         /// <param name="e">The <see cref="EventArrivedEventArgs"/> instance containing the event data.</param>
         private void Watcher_EventArrived(object sender, EventArrivedEventArgs e)
         {
-            // The work runs in Task.Run so the WMI event thread does not wait on HID enumeration.
+            // The work runs in tasks so the WMI event thread does not wait on HID enumeration; they
+            // run one after another, so an arrival sees the flag a removal before it has set.
             // FindTouch and RestoreSettings catch their own exceptions, because this catch does
             // not reach into the tasks.
             Log.Debug(this, nameof(Watcher_EventArrived));
@@ -60,7 +67,7 @@ namespace EGalaxTouchLib
                 {
                     Log.Info(this, "Windows detected a new device");
                     // One Time Search
-                    Task.Run(() =>
+                    lock (syncObject) pending = pending.ContinueWith(_ =>
                     {
                         // If the restore fails, the flag stays set and the next arrival of any
                         // device retries.
@@ -79,7 +86,7 @@ namespace EGalaxTouchLib
                 {
                     Log.Info(this, "Windows detected that a device was removed from the computer");
                     //1 Time Search
-                    Task.Run(() =>
+                    lock (syncObject) pending = pending.ContinueWith(_ =>
                     {
                         // If another device was removed while the touch is still present, the flag
                         // is left as it is.

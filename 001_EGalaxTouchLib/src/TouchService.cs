@@ -244,8 +244,9 @@ namespace EGalaxTouchLib
             {
                 try
                 {
-                    ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select DeviceID From Win32_PnpEntity Where Description='HID-compliant touch screen' ");
-                    foreach (var device in searcher.Get())
+                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select DeviceID From Win32_PnpEntity Where Description='HID-compliant touch screen' "))
+                    using (var devices = searcher.Get())
+                    foreach (var device in devices)
                     {
                         var parts = ((string)device.GetPropertyValue("DeviceID")).Split('\\');
                         // The first two segments of the DeviceID are used as the match key. For
