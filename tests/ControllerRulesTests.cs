@@ -68,7 +68,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DetectorCountsAPeakOnceWhileFlatOrFallingAndAgainOnTheNextRise()
+        public void DetectorCountsABandOnceUntilTheLevelFallsBelowIt()
         {
             var detector = new I2CWarningDetector(new NullLogger());
             Assert.True(detector.AddI2CEvent(20));
@@ -80,6 +80,9 @@ namespace Tests
             Assert.Equal((1L, 1L, 0L), (counts.InfoCount, counts.WarningCount, counts.ErrorCount));
 
             Assert.True(detector.AddI2CEvent(55));
+            Assert.False(detector.AddI2CEvent(55));
+            Assert.False(detector.AddI2CEvent(52));
+            Assert.False(detector.AddI2CEvent(58));
             counts = detector.GetI2CWarning();
             Assert.Equal((2L, 2L, 0L), (counts.InfoCount, counts.WarningCount, counts.ErrorCount));
         }

@@ -55,8 +55,8 @@ namespace WelvoNia.TORRARIO.ServiceControllerClient
         public static int ErrorLevel = 150;
 
         /// <summary>
-        /// Status only moves up within a rise; each band is counted at most once until the level
-        /// falls or stays flat.
+        /// Status is the band of the last level; a band is counted when the level rises into it,
+        /// and again only after the level fell below it.
         /// </summary>
         private CountStatus status = CountStatus.Init;
         private long lastLevel { get; set; }
@@ -92,11 +92,11 @@ namespace WelvoNia.TORRARIO.ServiceControllerClient
             Log.Info(this, $"AddI2CEvent({level})");
             bool retVal = false;
 
-            // A level equal to or below the previous one ends the current rise, so the next rise
-            // can count new peaks; a flat repeat never counts twice.
+            // A level equal to or below the previous one counts nothing and leaves status at its
+            // own band, so a flat repeat never counts twice.
             if(level <= lastLevel)
             {
-                status = CountStatus.Init;
+                status = level >= ErrorLevel ? CountStatus.Error : level >= WarningLevel ? CountStatus.Warning : level >= InfoLevel ? CountStatus.Info : CountStatus.Init;
                 lastLevel = level;
                 return false;
             }

@@ -160,6 +160,8 @@ namespace WelvoNia.TORRARIO.ServiceControllerClient
             catch (Exception ex)
             {
                 Log.Info(this, $"Exception in force closing IClientChannel", ex);
+                // A faulted channel cannot close; aborting it lets Dispose and the factory's close go ahead.
+                ((IClientChannel)ServiceProxy).Abort();
             }
             ((IClientChannel)ServiceProxy).Dispose();
 
