@@ -74,6 +74,9 @@ namespace TORRARIO_PCServiceTool
             catch (Exception ex)
             {
                 PFlog4net.Log.Error(this, "Exception Loading program", ex);
+                // Without a window the program ends, so that the mutex it may hold does not keep
+                // later starts out.
+                Environment.Exit(1);
             }
         }
         protected override void OnExit(System.Windows.ExitEventArgs e)

@@ -59,8 +59,8 @@ namespace TORRARIO_PCServiceTool
             if (msg == NativeMethods.WM_SHOWME)
             {
                 // Show is required because a minimized window was also hidden by the StateChanged
-                // handler.
-                if (WindowState == WindowState.Minimized)
+                // handler, and a window kept running in the tray was hidden by OnClosing.
+                if (WindowState == WindowState.Minimized || !IsVisible)
                 {
                     Show();
                     WindowState = WindowState.Normal;

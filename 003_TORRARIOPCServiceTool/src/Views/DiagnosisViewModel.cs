@@ -26,7 +26,7 @@ namespace TORRARIO_PCServiceTool.Views
         public virtual DiagnosticDataModel DiagnosticData { get; protected set; }
         public virtual bool ShowWarning { get; protected set; }
 
-        private readonly object syncObject = new object();
+        private readonly SemaphoreSlim syncObject = new SemaphoreSlim(1, 1);
 
         protected DiagnosisViewModel()
         {
@@ -55,8 +55,9 @@ namespace TORRARIO_PCServiceTool.Views
 
         private async Task ReadDiagnosticDataAsync()
         {
-            // A tick that arrives while a read is still running is skipped, not queued.
-            if (Monitor.TryEnter(syncObject))
+            // A tick that arrives while a read is still running is skipped, not queued, also on the
+            // UI thread that awaits that read.
+            if (syncObject.Wait(0))
             {
                 var result = await Task.Run(() =>
                 {
@@ -81,9 +82,8 @@ namespace TORRARIO_PCServiceTool.Views
                     ShowWarning = (result == null);
                 });
 
-                // Monitor is thread-affine; this works because the await resumes on the UI thread
-                // that entered it. An exception before this line would leave the lock held.
-                Monitor.Exit(syncObject);
+                // An exception before this line would leave the semaphore taken.
+                syncObject.Release();
             }
         }
     }

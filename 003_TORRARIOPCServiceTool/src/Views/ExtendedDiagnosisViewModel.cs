@@ -42,7 +42,7 @@ namespace TORRARIO_PCServiceTool.Views
       }
     }
 
-    private object syncObject = new object();
+    private readonly SemaphoreSlim syncObject = new SemaphoreSlim(1, 1);
     /// <summary>
     /// Delays chart refresh: new data sets NewDataReceived, the next 1 s tick moves to Waiting, and
     /// the tick after that refreshes every series once.
@@ -140,16 +140,24 @@ namespace TORRARIO_PCServiceTool.Views
 
     private async Task ExecuteGetAllAsync()
     {
-      // A poll that arrives while a request is still running is skipped rather than queued.
-      if (Monitor.TryEnter(syncObject))
+      // A poll that arrives while a request is still running is skipped rather than queued, also
+      // on the UI thread that awaits it.
+      if (syncObject.Wait(0))
+      try
       {
         await Task.Run(() =>
         {
           this.TorrarioClient.ServiceProxy.SendRAWCommand("Get All\n");
         });
-        // Monitor.Exit runs on whatever thread resumes after the await; any exception from
-        // SendRAWCommand skips the exit and leaves the lock held.
-        Monitor.Exit(syncObject);
+      }
+      catch (Exception e)
+      {
+        // Logged so the first load still starts the timers.
+        Log.Error(this, "Exception in SendRAWCommand", e);
+      }
+      finally
+      {
+        syncObject.Release();
       }
     }
 
@@ -161,27 +169,28 @@ namespace TORRARIO_PCServiceTool.Views
       if (item != null)
       {
         Log.Debug(this, "Received TemperatureDiagnosisItem", null, nameof(OnRawDataReceived));
-        // A new range key changes the series list itself, so the collection property is raised;
-        // new values inside an existing series wait for the state machine.
-        if(!TemperatureData.ContainsKey(item.RangeVariable))
+        // The series are changed on the UI thread, where the timer and the bindings read them.
+        DispatcherService.BeginInvoke(() =>
         {
-          TemperatureData[item.RangeVariable] = new TemperatureStatisticalDistributionSeries
+          // A new range key changes the series list itself, so the collection property is raised;
+          // new values inside an existing series wait for the state machine.
+          if(!TemperatureData.ContainsKey(item.RangeVariable))
           {
-            DataType = item.RangeVariable
-          };
-          DispatcherService.BeginInvoke(() =>
-          {
+            TemperatureData[item.RangeVariable] = new TemperatureStatisticalDistributionSeries
+            {
+              DataType = item.RangeVariable
+            };
             this.RaisePropertyChanged(x => x.TemperatureStatisticalDistribution);
-          });
-        }
+          }
 
-        // Item.Duration is in minutes, e.g. 90 becomes a 1 h 30 min TimeSpan; a repeated Variable
-        // overwrites the earlier entry.
-        TemperatureData[item.RangeVariable].Data[item.Variable] = new TemperatureStatisticalDistributionItem
-        {
-          Duration = TimeSpan.FromMinutes(item.Duration),
-          Title = item.Variable
-        };
+          // Item.Duration is in minutes, e.g. 90 becomes a 1 h 30 min TimeSpan; a repeated Variable
+          // overwrites the earlier entry.
+          TemperatureData[item.RangeVariable].Data[item.Variable] = new TemperatureStatisticalDistributionItem
+          {
+            Duration = TimeSpan.FromMinutes(item.Duration),
+            Title = item.Variable
+          };
+        });
         StateMachine = StateMachineEnum.NewDataReceived;
       }
     }

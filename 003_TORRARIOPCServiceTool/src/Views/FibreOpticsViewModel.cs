@@ -69,7 +69,7 @@ namespace TORRARIO_PCServiceTool.Views
     public virtual bool ShowWarning { get; protected set; }
     public virtual FibreOpticsStatusViewModel FibreOpticsStatus { get; } = FibreOpticsStatusViewModel.Create();
 
-    private object syncObject = new object();
+    private readonly SemaphoreSlim syncObject = new SemaphoreSlim(1, 1);
     protected FibreOpticsViewModel()
     {
       dispatcherTimer = new DispatcherTimer
@@ -106,8 +106,8 @@ namespace TORRARIO_PCServiceTool.Views
     /// </summary>
     private async Task ReadFibreOpticsDataAsync()
     {
-      // Skips this tick if the previous read has not finished.
-      if (Monitor.TryEnter(syncObject))
+      // Skips this tick if the previous read has not finished, also on the UI thread that awaits it.
+      if (syncObject.Wait(0))
       {
         var data = await Task<int>.Run(() =>
         {
@@ -140,9 +140,8 @@ namespace TORRARIO_PCServiceTool.Views
           }
         });
 
-        // Reached only if the dispatcher invoke succeeds; Exit runs on the thread that resumed
-        // after the await.
-        Monitor.Exit(syncObject);
+        // Reached only if the dispatcher invoke succeeds.
+        syncObject.Release();
 
       }
     }

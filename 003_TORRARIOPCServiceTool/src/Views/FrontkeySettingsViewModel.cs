@@ -144,7 +144,9 @@ namespace TORRARIO_PCServiceTool.Views
       {
         dispatcherService.BeginInvoke(SetUIFeatures);
         dispatcherService.BeginInvoke(SetUILockTime);
-        state = StateEnum.DataLoaded;
+        // A view that was unloaded during the read stays unloaded, so the loop ends.
+        if (state == StateEnum.ViewLoaded)
+          state = StateEnum.DataLoaded;
       }
     }
 
@@ -157,6 +159,7 @@ namespace TORRARIO_PCServiceTool.Views
     private void WriteFeatures()
     {
       if (Monitor.TryEnter(syncObject, TimeSpan.FromSeconds(2.0)))
+      try
       {
         var features = lastFeatures;
         // Several device bits are negative ("No...") flags, so the enable toggles are inverted
@@ -172,7 +175,6 @@ namespace TORRARIO_PCServiceTool.Views
 
         if (features == lastFeatures)
         {
-          Monitor.Exit(syncObject);
           return;
         }
 
@@ -188,7 +190,10 @@ namespace TORRARIO_PCServiceTool.Views
         {
           lastFeatures = features;
         }
-
+      }
+      finally
+      {
+        // Also released when the write throws, so later reads and writes are not locked out.
         Monitor.Exit(syncObject);
       }
     }
@@ -196,10 +201,10 @@ namespace TORRARIO_PCServiceTool.Views
     {
 
       if (Monitor.TryEnter(syncObject, TimeSpan.FromSeconds(2.0)))
+      try
       {
         if (lastKeypadLocktime == KeypadLockTime)
         {
-          Monitor.Exit(syncObject);
           return;
         }
         var locktime = KeypadLockTime;
@@ -216,6 +221,9 @@ namespace TORRARIO_PCServiceTool.Views
         {
           lastKeypadLocktime = locktime;
         }
+      }
+      finally
+      {
         Monitor.Exit(syncObject);
       }
     }
