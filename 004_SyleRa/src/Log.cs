@@ -31,12 +31,12 @@ namespace SyleRa {
           layout.ActivateOptions();
 
           // The appender accepts Debug, but the root level Info below still drops Debug messages.
-          var e = new EventLogAppender { EventId = 1000, ApplicationName = "Dordevel+Quadalio TORRARIO Service", Threshold = Level.Debug };
-          e.Layout = layout;
+          var appender = new EventLogAppender { EventId = 1000, ApplicationName = "Dordevel+Quadalio TORRARIO Service", Threshold = Level.Debug };
+          appender.Layout = layout;
 
-          e.ActivateOptions();
+          appender.ActivateOptions();
 
-          hierarchy.Root.AddAppender((IAppender)e);
+          hierarchy.Root.AddAppender(appender);
           hierarchy.Root.Level = Level.Info;
 
           // Marks the repository configured so log4net treats the code setup as complete.

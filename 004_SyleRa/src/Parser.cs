@@ -120,7 +120,7 @@ namespace SyleRa
             if (!ConsoleIntToInt(parts[1], out value)) return false;
 
             // Set the output
-            status = value == 0 ? false : true;
+            status = value != 0;
 
             // Decide whether we're looking at a button press or touch event
             if      (parts[0] == "BTN_Home")          button = SCButton.Home;
@@ -270,8 +270,8 @@ namespace SyleRa
             foreach (byte B in Bytes)
             {
                 // High nibble first, in uppercase, e.g. byte 0x3C gives "3C".
-                Result.Append(HexAlphabet[(int)(B >> 4)]);
-                Result.Append(HexAlphabet[(int)(B & 0xF)]);
+                Result.Append(HexAlphabet[B >> 4]);
+                Result.Append(HexAlphabet[B & 0xF]);
             }
 
             return Result.ToString();
