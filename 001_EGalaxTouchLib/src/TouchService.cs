@@ -116,7 +116,7 @@ namespace EGalaxTouchLib
                 bool reportSuccess = NativeMethods.GetReportID(deviceHandle, out byte mode);
                 // Report ID 1 means mouse mode. Every other value, including whatever is left
                 // after a failed call, is reported as MultiTouch.
-                localMouseMode = mode == 1 ? MouseMode.MouseMode : MouseMode.MultiTouch;
+                localMouseMode = mode == (byte)MouseMode.MouseMode ? MouseMode.MouseMode : MouseMode.MultiTouch;
                 Log.Debug(this, $"{nameof(NativeMethods)}.{nameof(NativeMethods.GetReportID)} {reportSuccess} - mode {localMouseMode}");
 
                 // The mode byte is reused, and the call overwrites it by ref with the glove state.
@@ -125,11 +125,11 @@ namespace EGalaxTouchLib
                 bool gloveModeSuccess = NativeMethods.FingerGloveMode(deviceHandle, 0, ref mode);
                 switch (mode)
                 {
-                    case 0:
+                    case (byte)GloveMode.DefaultSensitivity:
                         localGloveMode = GloveMode.DefaultSensitivity;
                         break;
 
-                    case 1:
+                    case (byte)GloveMode.HigherSensitivity:
                         localGloveMode = GloveMode.HigherSensitivity;
                         break;
                 }
@@ -192,9 +192,9 @@ namespace EGalaxTouchLib
         /// </summary>
         public bool RestoreSettings()
         {
-            bool success1 = true;
-            bool success2 = true;
-            bool success3 = true;
+            bool gloveModeSuccess = true;
+            bool mouseModeSuccess = true;
+            bool touchEnableSuccess = true;
             try
             {
                 // The key must exist first, otherwise the GetValue casts below would throw on
@@ -209,18 +209,18 @@ namespace EGalaxTouchLib
 
                 // Each write call stores the value back into the registry again before it is
                 // applied.
-                success3 = SetTouchEnable(touchDisableValue == 0);
+                touchEnableSuccess = SetTouchEnable(touchDisableValue == 0);
 
                 if (gloveModeValue >= 0)
                 {
-                    success1 = WriteGloveMode((byte)gloveModeValue);
-                    Log.Info(this, $"Restoring Settings: {nameof(WriteGloveMode)}({gloveModeValue}) returned {success1}");
+                    gloveModeSuccess = WriteGloveMode((byte)gloveModeValue);
+                    Log.Info(this, $"Restoring Settings: {nameof(WriteGloveMode)}({gloveModeValue}) returned {gloveModeSuccess}");
                 }
 
                 if (mouseModeValue >= 0)
                 {
-                    success2 = WriteMouseMode((byte)mouseModeValue);
-                    Log.Info(this, $"Restoring Settings: {nameof(WriteMouseMode)}({mouseModeValue}) returned {success2}");
+                    mouseModeSuccess = WriteMouseMode((byte)mouseModeValue);
+                    Log.Info(this, $"Restoring Settings: {nameof(WriteMouseMode)}({mouseModeValue}) returned {mouseModeSuccess}");
                 }
             }
             catch (Exception e)
@@ -230,7 +230,7 @@ namespace EGalaxTouchLib
             }
 
             // The result is false if any applied step fails. A skipped step counts as success.
-            return success3 && success1 && success2;
+            return touchEnableSuccess && gloveModeSuccess && mouseModeSuccess;
         }
 
         /// <summary>

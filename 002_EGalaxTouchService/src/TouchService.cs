@@ -2,7 +2,6 @@ using EGalaxTouchLib;
 using PFlog4net;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using System.Threading.Tasks;
@@ -160,7 +159,7 @@ namespace EGalaxTouchService
             // Lists every mode the enum defines except Unknown, with its byte value and name, so
             // that clients can fill a selection list.
             var result = new List<ByteModeEnum>();
-            foreach(DataTypes.MouseMode mode in Enum.GetValues( typeof( DataTypes.MouseMode ) ).Cast<DataTypes.MouseMode>())
+            foreach(DataTypes.MouseMode mode in Enum.GetValues( typeof( DataTypes.MouseMode ) ))
             {
                 // Unknown is only the placeholder for a read that has not happened, so it is
                 // never offered to clients.
@@ -187,7 +186,7 @@ namespace EGalaxTouchService
         {
             var result = new List<ByteModeEnum>();
             // Built the same way as the mouse mode list, with Unknown left out.
-            foreach(DataTypes.GloveMode mode in Enum.GetValues( typeof( DataTypes.GloveMode ) ).Cast<DataTypes.GloveMode>())
+            foreach(DataTypes.GloveMode mode in Enum.GetValues( typeof( DataTypes.GloveMode ) ))
             {
                 if(mode == DataTypes.GloveMode.Unknown)
                 {
