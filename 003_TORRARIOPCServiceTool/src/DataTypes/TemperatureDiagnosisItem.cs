@@ -101,7 +101,7 @@ namespace TORRARIO_PCServiceTool.DataTypes
 
             EEPROM storage = (splittedVariable[0] == "Display") ? EEPROM.DPU : EEPROM.CPU;
             // Only "On" in the fourth part counts as CPU on.
-            bool cpuOn = (splittedVariable[3] == "On") ? true : false;
+            bool cpuOn = splittedVariable[3] == "On";
             Range range = ranges[splittedVariable[4]];
             // The value may be hexadecimal with "0x", so "0x1A" gives 26, or decimal otherwise.
             int duration = messageValue.StartsWith("0x") ? Convert.ToInt32(messageValue, 16) : Convert.ToInt32(messageValue);

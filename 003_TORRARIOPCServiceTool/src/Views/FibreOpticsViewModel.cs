@@ -109,19 +109,19 @@ namespace TORRARIO_PCServiceTool.Views
       // Skips this tick if the previous read has not finished, also on the UI thread that awaits it.
       if (syncObject.Wait(0))
       {
-        var data = await Task<int>.Run(() =>
+        var data = await Task.Run(() =>
         {
           try
           {
 
-            int streamLength;
-            bool ret = this.TorrarioClient.ServiceProxy.ReadFiberOpticStatus(out streamLength);
+            int status;
+            bool ret = this.TorrarioClient.ServiceProxy.ReadFiberOpticStatus(out status);
             Log.Info(this, $"ReadFiberOpticStatus returned {ret}");
             if (!ret)
             {
               return -1;
             }
-            return streamLength;
+            return status;
           }
           catch (Exception e)
           {
@@ -135,7 +135,7 @@ namespace TORRARIO_PCServiceTool.Views
           ShowWarning = data == -1;
           if (data >= 0)
           {
-            // The returned stream length is treated as the raw flag word of FiberOpticStatus.
+            // The returned status is the raw flag word of FiberOpticStatus.
             FibreOpticsStatus.FibreOpticStatus = (FiberOpticStatus)data;
           }
         });
