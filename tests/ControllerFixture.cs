@@ -11,7 +11,7 @@ namespace Tests
 {
     /// <summary>
     /// The controller stand-in on a pty at /dev/ttyACM0 (socat), SyleRa's ServiceControllerService in a
-    /// ServiceHost on net.tcp loopback, and a 006 client connected to it with a ServiceControllerServiceClient
+    /// ServiceHost on net.tcp loopback, and a client-library client connected to it with a ServiceControllerServiceClient
     /// as its callback object. The WMI device file holds the display whose brightness the keys change.
     /// </summary>
     public sealed class ControllerFixture : IDisposable

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Each job of SyleRa's ServiceControllerService, called through the 006 client contract.</summary>
+    /// <summary>Each job of SyleRa's ServiceControllerService, called through the client library's contract.</summary>
     [Collection("controller")]
     public class ServiceControllerTests
     {

@@ -15,8 +15,8 @@ namespace Tests
             Directory.Exists(dir) ? Directory.GetFiles(dir, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText) : new string[0]);
 
         [Theory]
-        [InlineData("004_SyleRa", "SyleRa.exe", "Dordevel+Quadalio TORRARIO Service running.", "Dordevel+Quadalio TORRARIO Service stopping.")]
-        [InlineData("002_EGalaxTouchService", "EGalaxTouchService.exe", "Initializing Service", "WriteGloveMode(1) returned True", "EGalaxTouchService running", "EGalaxTouchService stopping")]
+        [InlineData("SyleRa", "SyleRa.exe", "Dordevel+Quadalio TORRARIO Service running.", "Dordevel+Quadalio TORRARIO Service stopping.")]
+        [InlineData("EGalaxTouchService", "EGalaxTouchService.exe", "Initializing Service", "WriteGloveMode(1) returned True", "EGalaxTouchService running", "EGalaxTouchService stopping")]
         public void ServiceStartsLogsAndStops(string folder, string program, params string[] entries)
         {
             Assert.True(File.Exists(Paths.DeviceFile));

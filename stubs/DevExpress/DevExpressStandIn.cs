@@ -1,6 +1,6 @@
 // Compile-only stand-in for the DevExpress WPF suite (DevExpress.Mvvm, DevExpress.Xpf.Core,
 // DevExpress.Xpf.WindowsUI), a commercial library that no registry here serves: the types, members and
-// XAML namespaces that the PC Service Tool (003) uses, so that it builds off Windows. WPF does not run
+// XAML namespaces that the PC Service Tool uses, so that it builds off Windows. WPF does not run
 // here, so nothing in it does the suite's work; on Windows the real packages take its place.
 using System;
 using System.Collections.ObjectModel;
